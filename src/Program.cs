@@ -27,7 +27,17 @@ namespace image_size
             Console.WriteLine("Если путь правильный - нажмиле любую клавишу.\nА если нет - нажмите CTRL+C");
             Console.ReadKey(true);
             Console.WriteLine("\n\n");
-            FolderFilesAnalyze(args[0]);
+            try
+            {
+                FolderFilesAnalyze(args[0]);
+            }
+            catch (Exception error)
+            {
+                StreamWriter error_writer = new StreamWriter("C:\\image size data\\Errors.log", true);
+                error_writer.WriteLine(error);
+                error_writer.Close();
+                error_writer.Dispose();
+            }
             Console.WriteLine("\n\nПроцедура окончена. Нажмите любую клавишу для выхода из приложения");
             Console.ReadKey(true);
             return;
@@ -63,7 +73,7 @@ namespace image_size
                 {
                     // The report is reopened in append mode for every file, so lines from all
                     // recursion levels accumulate in one file.
-                    StreamWriter sw = new StreamWriter("C:\\image size data\\FolderAnalyze.txt", true);
+                    using StreamWriter sw = new StreamWriter("C:\\image size data\\FolderAnalyze.txt", true);
                     string size = GetImageSize(file);
                     // Pads the line so the size ends near the console's right edge; e.g. a width
                     // of 120, a 40-char path and "640X480" give 73, and the loop below writes 72

@@ -65,6 +65,14 @@ namespace image_size.Tests
         }
 
         [Fact]
+        public void MissingFolderIsLoggedNotCrashed()
+        {
+            string work = Directory.CreateTempSubdirectory().FullName;
+            Assert.Contains("Процедура окончена", Run(work, $"'{Path.Combine(work, "missing")}'"));
+            Assert.StartsWith("System.IO.DirectoryNotFoundException", File.ReadAllText(Path.Combine(work, ErrorLog)));
+        }
+
+        [Fact]
         public void UnwritableReportLogsOneErrorPerFile()
         {
             string folder = MakeFolder();
