@@ -86,7 +86,6 @@ namespace image_size
                         sw.Write(" ");
                     }
                     sw.Write(size + "\n");
-                    sw.Dispose();
                 }
                 catch (Exception error)
                 {
