@@ -51,9 +51,7 @@ namespace image_size
                 // disposal.
                 using (Image image = Image.FromFile(imagePath))
                 {
-                    int width = image.Width;
-                    int height = image.Height;
-                    return (width + "X" + height);
+                    return image.Width + "X" + image.Height;
                 }
 
             }
